@@ -8,8 +8,6 @@ using System.Xml.Serialization;
 using System.Xml;
 using DotNetNuke.Entities.Modules;
 using DotNetNuke.Entities.Portals;
-using DotNetNuke.Common.Lists;
-using DotNetNuke.Security;
 using DotNetNuke.Common;
 using DotNetNuke.Common.Utilities;
 using DotNetNuke.Entities.Users;
@@ -122,7 +120,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_TreeView] WHERE([ModuleID] = @ModuleID) FOR XML RAW('tree_view'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexnews_Modules_Widget_TreeView_Settings] WHERE([ModuleID] = @ModuleID) FOR XML RAW('tree_view'), TYPE, CONSTRUCTOR;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -210,9 +208,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         DataAccess.LogException(exc, "ExportModule(SocialEvents)", (int)LanraVexLogInfo.LogTypeKey.ERROR_EXCEPTION, PortalController.GetCurrentPortalSettings());
                     }
-                    // This case ends with a return, so a SocialEvents widget always yields an
-                    // empty string, whether its query succeeded or threw.
-                    return string.Empty;
+                    break;
                 case ControlType.ContentBlocks:
                     try
                     {
@@ -307,8 +303,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
             }
 
-            // Filters are exported only for these five types. SocialEvents never reaches this
-            // point.
+            // Filters are exported only for these five types.
             switch (widgetControlType)
             {
                 case ControlType.TreeViewMenu:
@@ -331,9 +326,10 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                         // do it
                         using (var _read = cmd.ExecuteXmlReader())
                         {
-                            // A module with no rows for a filter simply omits that element.
+                            // Each row is an element of its own, and every one is appended. A
+                            // module with no rows for a filter simply omits that element.
                             // ImportModule then skips that filter.
-                            if (_read.MoveToContent() != XmlNodeType.None)
+                            while (_read.MoveToContent() == XmlNodeType.Element)
                             {
                                 sb.Append(_read.ReadOuterXml());
                             }
@@ -359,7 +355,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                         // do it
                         using (var _read = cmd.ExecuteXmlReader())
                         {
-                            if (_read.MoveToContent() != XmlNodeType.None)
+                            while (_read.MoveToContent() == XmlNodeType.Element)
                             {
                                 sb.Append(_read.ReadOuterXml());
                             }
@@ -385,7 +381,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                         // do it
                         using (var _read = cmd.ExecuteXmlReader())
                         {
-                            if (_read.MoveToContent() != XmlNodeType.None)
+                            while (_read.MoveToContent() == XmlNodeType.Element)
                             {
                                 sb.Append(_read.ReadOuterXml());
                             }

@@ -2,12 +2,7 @@
 
 using DotNetNuke.Entities.Modules;
 using DotNetNuke.Common;
-using DotNetNuke.Security;
-using EvriRen.Modules.LanraVexNews.Entities;
-using EvriRen.Modules.LanraVexNews.Factories;
 using System.Collections.Generic;
-using EvriRen.Modules.LanraVexNews.Services;
-using EvriRen.Modules.LanraVexNews.Extensions;
 using DotNetNuke.Services.Localization;
 using EvriRen.Modules.LanraVexNews.LinkManager;
 

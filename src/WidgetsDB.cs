@@ -14,7 +14,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             WidgetSettings widgetSettings = null;
 
             using (SqlConnection conn = EDNNewsConnectionManager.GetDBConnection())
-            using (SqlCommand cmd = new SqlCommand(GetProcedureQualifier(Constants.ProcedureEnumeration.GetWidgetSettings) + EDNNewsConnectionManager.GetOwnerAndQualifier() + Constants.ProcedureEnumeration.GetWidgetSettings.ToString(), conn))
+            using (SqlCommand cmd = new SqlCommand(GetProcedureQualifier(Constants.ProcedureEnumeration.GetWidgetSettings) + EDNNewsConnectionManager.GetOwnerAndQualifier() + Constants.ProcedureEnumeration.GetWidgetSettings.ToString() + " @ModuleID", conn))
             {
                 cmd.Parameters.Add("ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
 

@@ -98,7 +98,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
         public List<Categories.Category> GetCategoriesTreeView(PortalSettings portalSettings,
             UserInfo userInfo, TreeViewSettings settings, int tabIdToOpenResult, int moduleIdToOpenResult, bool countItems,  int dnnUserId, int dnnGroupId)
         {
-            Categories.StoredProcedure_Parameters parameters = new Categories.StoredProcedure_Parameters(portalSettings, userInfo);
+            Params_MenuCategories parameters = new Params_MenuCategories(portalSettings, userInfo);
             parameters.MenuModuleID = settings.ModuleID;
             parameters.DefaultTabID = tabIdToOpenResult;
             parameters.DefaultModuleID = moduleIdToOpenResult;

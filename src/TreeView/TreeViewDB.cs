@@ -261,6 +261,17 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                     oCommand.Parameters.Add("@EventsFilterType", SqlDbType.TinyInt).Value = tvs.EventsFilterType;
 
                     oCommand.ExecuteNonQuery();
+
+                    // The shared portals are written back after the delete above.
+                    foreach (int portalId in tvs.PortalSharingIdList)
+                    {
+                        using (SqlCommand portalCommand = new SqlCommand("INSERT INTO [" + settingsTable + "LanraVexnews_Modules_Widget_TreeView_Settings_Portals] ([ModuleID], [PortalID]) VALUES (@ModuleID, @PortalID)", connection))
+                        {
+                            portalCommand.Parameters.Add("@ModuleID", SqlDbType.Int).Value = tvs.ModuleID;
+                            portalCommand.Parameters.Add("@PortalID", SqlDbType.Int).Value = portalId;
+                            portalCommand.ExecuteNonQuery();
+                        }
+                    }
                 }
 
             }

@@ -1,0 +1,14 @@
+using System;
+
+namespace EvriRen.Modules.LanraVexNews.Widgets.ContentBlocks
+{
+    [Serializable]
+    public class ContentBlockSettings
+    {
+        public int ModuleId { get; set; }
+        public bool DisplayAllAuthors { get; set; }
+        public bool AutoAddChildCategories { get; set; }
+        public bool ShowAllCategories { get; set; }
+        public bool Imported { get; set; }
+    }
+}
