@@ -59,30 +59,15 @@ namespace SqlServer
         public void ExecuteBatch(string sql, Dictionary<string, object> parameters, List<Result> results)
         {
             lock (connection)
-                Guard(() => { foreach (string statement in Split(sql)) ExecuteStatement(statement, parameters, results); });
+                foreach (string statement in Split(sql))
+                    ExecuteStatement(statement, parameters, results);
         }
 
         /// <summary>Calls a procedure with named parameters; those left out take the procedure's defaults.</summary>
         public void ExecuteProcedure(string name, Dictionary<string, object> parameters, List<Result> results)
         {
             lock (connection)
-                Guard(() => CallProcedure(name, parameters, null, results));
-        }
-
-        private static void Guard(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (SqlError)
-            {
-                throw;
-            }
-            catch (Exception e)
-            {
-                throw new SqlError(e.Message);
-            }
+                CallProcedure(name, parameters, null, results);
         }
 
         private void ExecuteStatement(string sql, Dictionary<string, object> scope, List<Result> results)
