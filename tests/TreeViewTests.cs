@@ -68,6 +68,8 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.Tests
                 s.EventsFilterType = EventsFilterType.LimitByDaysBetweenNowAndActiveEndDate;
             })));
             Assert.Equal("A1:1:3", Tree(Settings(s => { s.ShowAllCategories = false; s.FilterByEvents = true; })));
+            Assert.Equal("A1:1:0", Tree(Settings(s => { s.ShowAllCategories = false; s.FilterByArticles = false; s.FilterByEvents = true; s.FilterByEventsLimitByDays = 4; })));
+            Assert.Equal("A1:1:1", Tree(Settings(s => { s.ShowAllCategories = false; s.FilterByArticles = false; s.FilterByEvents = true; s.FilterByEventsLimitByDays = 6; })));
         }
 
         [Fact]

@@ -371,8 +371,10 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                             else
                             {
                                 // Any range other than Upcoming or Past is passed through
-                                // unchanged.
+                                // unchanged, with its day limit when it has one.
                                 oCommand.Parameters.Add("@EventsDateRangeType", SqlDbType.TinyInt).Value = p_mc.EventsDateRangeType;
+                                if (p_mc.CountEventsLimitByDays.HasValue)
+                                    oCommand.Parameters.Add("@EventsLimitByDays", SqlDbType.Int).Value = p_mc.CountEventsLimitByDays;
                             }
                         }
 
