@@ -66,8 +66,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
             {
                 // FOR XML RAW names each row element "widget". TYPE makes SQL Server return an xml
-                // value, which ExecuteXmlReader needs.
-                using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widgets] WHERE([ModuleID] = @ModuleID) FOR XML RAW('widget'), TYPE, CONSTRUCTOR;", cn))
+                // value, which ExecuteXmlReader needs. ELEMENTS writes each column as the child
+                // element that ImportModule reads.
+                using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widgets] WHERE([ModuleID] = @ModuleID) FOR XML RAW('widget'), TYPE, ELEMENTS;", cn))
                 {
                     // param
                     cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -120,7 +121,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexnews_Modules_Widget_TreeView_Settings] WHERE([ModuleID] = @ModuleID) FOR XML RAW('tree_view'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexnews_Modules_Widget_TreeView_Settings] WHERE([ModuleID] = @ModuleID) FOR XML RAW('tree_view'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -154,7 +155,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_FilterMenu] WHERE([ModuleID] = @ModuleID) FOR XML RAW('filter_menu'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_FilterMenu] WHERE([ModuleID] = @ModuleID) FOR XML RAW('filter_menu'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -184,7 +185,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_SocialEvents] WHERE([ModuleID] = @ModuleID) FOR XML RAW('social_events'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_SocialEvents] WHERE([ModuleID] = @ModuleID) FOR XML RAW('social_events'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -214,7 +215,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_ContentBlocks] WHERE([ModuleID] = @ModuleID) FOR XML RAW('content_blocks'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_ContentBlocks] WHERE([ModuleID] = @ModuleID) FOR XML RAW('content_blocks'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -244,7 +245,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_LatestArticles] WHERE([ModuleID] = @ModuleID) FOR XML RAW('latest_articles'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_LatestArticles] WHERE([ModuleID] = @ModuleID) FOR XML RAW('latest_articles'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -274,7 +275,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                     {
                         using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                         {
-                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_RecentComments] WHERE([ModuleID] = @ModuleID) FOR XML RAW('recent_comments'), TYPE, CONSTRUCTOR;", cn))
+                            using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_RecentComments] WHERE([ModuleID] = @ModuleID) FOR XML RAW('recent_comments'), TYPE, ELEMENTS;", cn))
                             {
                                 // param
                                 cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -318,7 +319,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             {
                 using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                 {
-                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_CategoryFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('category_filter'), TYPE, CONSTRUCTOR;", cn))
+                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_CategoryFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('category_filter'), TYPE, ELEMENTS;", cn))
                     {
                         // param
                         cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -347,7 +348,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             {
                 using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                 {
-                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_AuthorFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('author_filter'), TYPE, CONSTRUCTOR;", cn))
+                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_AuthorFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('author_filter'), TYPE, ELEMENTS;", cn))
                     {
                         // param
                         cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;
@@ -373,7 +374,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             {
                 using (SqlConnection cn = EDNNewsConnectionManager.GetDBConnection())
                 {
-                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_GroupFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('group_filter'), TYPE, CONSTRUCTOR;", cn))
+                    using (SqlCommand cmd = new SqlCommand("SELECT * FROM [" + xmlOwnerandQualifier + "LanraVexNews_Widget_GroupFilter] WHERE([ModuleID] = @ModuleID) FOR XML RAW('group_filter'), TYPE, ELEMENTS;", cn))
                     {
                         // param
                         cmd.Parameters.Add("@ModuleID", System.Data.SqlDbType.Int).Value = moduleId;

@@ -74,12 +74,12 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
         /// Builds the admin navigation as raw HTML, one list item per widget type, in a fixed
         /// order. Each item links to the module's "edit" control with controltype set to that
         /// type's name. The item whose name equals the controltype query value gets activeClass
-        /// appended to its class.
+        /// as a second class.
         /// </summary>
         public string WidgetTypeMenuHtml {
             get {
                 var rt = new System.Text.StringBuilder();
-                var activeClass = "active";
+                var activeClass = " active";
                 // This is null when the query has no controltype. Null matches no type name, so no
                 // item is marked.
                 var controlType = Request.QueryString["controltype"];

@@ -29,14 +29,18 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                 return (cachedObjectValue as WidgetSettings);
             }
         }
-        public void SaveSettings(WidgetSettings widgetSettings)
+        /// <summary>
+        /// Returns whether the settings were saved.
+        /// </summary>
+        public bool SaveSettings(WidgetSettings widgetSettings)
         {            
             // Storage is written before the cache is cleared, so the next read reloads the saved
             // values.
-            WidgetsRepository.CreateOrUpdate(widgetSettings);
+            bool saved = WidgetsRepository.CreateOrUpdate(widgetSettings);
             // remove cache from memory to be updated on next get
             var cacheKey = GetCacheKey(widgetSettings.ModuleID);
             edsCacheManager.ClearCache(cacheKey);
+            return saved;
         }
         private static string GetCacheKey(int moduleId)
         {

@@ -10,7 +10,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.Tests
         public void WidgetSettings_AreSavedAndReadBack_FromTheCacheUntilTheNextSave()
         {
             var controller = new WidgetsController();
-            controller.SaveSettings(new WidgetSettings { ModuleID = 101, PortalID = 1, ControlType = ControlType.SocialEvents });
+            Assert.True(controller.SaveSettings(new WidgetSettings { ModuleID = 101, PortalID = 1, ControlType = ControlType.SocialEvents }));
 
             WidgetSettings first = controller.GetSettings(101);
             Assert.Equal(1, first.PortalID);
@@ -46,12 +46,30 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.Tests
                 HtmlTemplate = "tree.html", EventsFilterType = EventsFilterType.LimitByDaysBetweenNowAndActiveEndDate
             };
             saved.PortalSharingIdList.AddRange(new[] { 3, 4 });
-            controller.SaveSettings(0, saved);
+            Assert.True(controller.SaveSettings(0, saved));
 
             TreeViewController.TreeViewSettings read = controller.GetSettings(0, 201);
             Assert.NotSame(saved, read);
             foreach (var property in typeof(TreeViewController.TreeViewSettings).GetProperties())
                 Assert.Equal(property.GetValue(saved), property.GetValue(read));
+        }
+
+        [Fact]
+        public void Saves_ThatTheDatabaseRefuses_ReportFalse()
+        {
+            var sharedTwice = new TreeViewController.TreeViewSettings { ModuleID = 203 };
+            sharedTwice.PortalSharingIdList.AddRange(new[] { 3, 3 });
+            Assert.False(new TreeViewController().SaveSettings(0, sharedTwice));
+
+            Site.Sql("DROP TABLE {objectQualifier}LanraVexNews_Widgets");
+            try
+            {
+                Assert.False(new WidgetsController().SaveSettings(new WidgetSettings { ModuleID = 102, PortalID = 1, ControlType = ControlType.MyEvents }));
+            }
+            finally
+            {
+                Site.Sql("CREATE TABLE {objectQualifier}LanraVexNews_Widgets ([ModuleID] INT NOT NULL PRIMARY KEY, [PortalID] INT NOT NULL, [ControlType] INT NOT NULL)");
+            }
         }
 
         [Fact]

@@ -23,9 +23,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.Tests
         {
             string html = Menu("controltype=FilterMenu");
 
-            string[] items = Regex.Matches(html, "<li class='(\\w+)'>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-            Assert.Equal(new[] { "LatestArticles", "ContentBlocks", "FilterMenuactive", "TreeViewMenu", "RecentComments", "SocialEvents", "MyEvents" }, items);
-            Assert.Contains("<li class='FilterMenuactive'><a href='/Default.aspx?tabid=5&ctl=edit&mid=10&controltype=FilterMenu'>" +
+            string[] items = Regex.Matches(html, "<li class='([\\w ]+)'>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "LatestArticles", "ContentBlocks", "FilterMenu active", "TreeViewMenu", "RecentComments", "SocialEvents", "MyEvents" }, items);
+            Assert.Contains("<li class='FilterMenu active'><a href='/Default.aspx?tabid=5&ctl=edit&mid=10&controltype=FilterMenu'>" +
                             "<i class='fa fa-filter' aria-hidden='true'></i><span>Filter Menu</span></a ></li>", html);
             Assert.Contains("<i class='fa fa-calendar-check-o' aria-hidden='true'></i><span>My Events</span>", html);
         }

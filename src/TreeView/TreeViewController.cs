@@ -70,13 +70,17 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             }
         }
 
-        public void SaveSettings(int portalId, TreeViewSettings treeViewSettings)
+        /// <summary>
+        /// Returns whether the settings were saved.
+        /// </summary>
+        public bool SaveSettings(int portalId, TreeViewSettings treeViewSettings)
         {
             // The save comes before the cache is cleared, so the next GetSettings reloads the new
             // values. In the reverse order, a read between the two steps could cache the old
             // settings again.
-            TreeViewDB.SaveTreeViewSettings(treeViewSettings);
+            bool saved = TreeViewDB.SaveTreeViewSettings(treeViewSettings);
             ClearSettingsCache(portalId, treeViewSettings.ModuleID);
+            return saved;
         }
 
         /// <summary>

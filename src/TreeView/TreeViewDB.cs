@@ -172,7 +172,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
         /// saves the settings for a widget instance
         /// </summary>
         /// <param name="tvs">settings to save</param>
-        /// <returns>always true; failures are logged</returns>
+        /// <returns>whether the settings were saved; failures are logged</returns>
         public static Boolean SaveTreeViewSettings(TreeViewController.TreeViewSettings tvs)
         {
             try
@@ -277,9 +277,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             }
             catch (Exception Exc)
             {
-                // Errors are logged and swallowed. The method still returns true, so its result
-                // cannot signal a failed save.
+                // Errors are logged, and false tells the caller that the save failed.
                 DataAccess.LogException(Exc, "saving treeview widget settings", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
+                return false;
             }
 
             return true;

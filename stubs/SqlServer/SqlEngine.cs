@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: runs T-SQL on SQLite (Mono.Data.Sqlite), rewriting only the T-SQL forms that the
-// project's SQL uses: dbo., SELECT TOP n, MERGE, DELETE alias FROM, FOR XML RAW, EXEC, CREATE PROCEDURE, DATEADD.
+// project's SQL uses: dbo., SELECT TOP n, MERGE, DELETE alias FROM, FOR XML RAW (TYPE, ELEMENTS), EXEC, CREATE PROCEDURE, DATEADD.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -95,9 +95,17 @@ namespace SqlServer
             }
             sql = RewriteMerge(sql);
             string xmlRow = null;
-            match = Regex.Match(Mask(sql), @"\s+FOR\s+XML\s+RAW\s*\(\s*'(?<row>[^']*)'\s*\)(\s*,\s*\w+)*\s*$", Options);
+            bool xmlElements = false;
+            match = Regex.Match(Mask(sql), @"\s+FOR\s+XML\s+RAW\s*\(\s*'(?<row>[^']*)'\s*\)(\s*,\s*(?<option>\w+))*\s*$", Options);
             if (match.Success)
             {
+                foreach (Capture option in match.Groups["option"].Captures)
+                {
+                    if (option.Value.Equals("ELEMENTS", StringComparison.OrdinalIgnoreCase))
+                        xmlElements = true;
+                    else if (!option.Value.Equals("TYPE", StringComparison.OrdinalIgnoreCase))
+                        throw new SqlError("Incorrect syntax near '" + option.Value + "'.");
+                }
                 xmlRow = sql.Substring(match.Groups["row"].Index, match.Groups["row"].Length);
                 sql = sql.Substring(0, match.Index);
             }
@@ -106,7 +114,7 @@ namespace SqlServer
                 sql = "SELECT " + sql.Substring(match.Length) + " LIMIT " + match.Groups["count"].Value;
             sql = Regex.Replace(sql, @"^\s*DELETE\s+(\w+)\s+FROM\s+(\S+)\s+\1\b", "DELETE FROM $2 AS $1", Options);
             sql = Regex.Replace(sql, @"\bDATEADD\s*\(\s*(\w+)\s*,", "DATEADD('$1',", RegexOptions.IgnoreCase);
-            Run(sql, scope, results, xmlRow);
+            Run(sql, scope, results, xmlRow, xmlElements);
         }
 
         /// <summary>MERGE ... WHEN MATCHED THEN UPDATE ... WHEN NOT MATCHED THEN INSERT ... as an UPDATE and an INSERT.</summary>
@@ -133,7 +141,7 @@ namespace SqlServer
                    " WHERE NOT EXISTS (SELECT 1 FROM " + table + " WHERE " + on + ")";
         }
 
-        private void Run(string sql, Dictionary<string, object> scope, List<Result> results, string xmlRow)
+        private void Run(string sql, Dictionary<string, object> scope, List<Result> results, string xmlRow, bool xmlElements)
         {
             using (var command = new SqliteCommand(sql, connection))
             {
@@ -161,7 +169,7 @@ namespace SqlServer
                         Type declared = reader.GetDataTypeName(i) == "" ? null : reader.GetFieldType(i);
                         set.Types[i] = TypeOf(declared, set.Rows.Select(row => row[i]).Where(value => value != null).ToList());
                     }
-                    results.Add(new Result { Rows = xmlRow == null ? set : ToXml(set, xmlRow) });
+                    results.Add(new Result { Rows = xmlRow == null ? set : ToXml(set, xmlRow, xmlElements) });
                 }
             }
         }
@@ -181,15 +189,22 @@ namespace SqlServer
             return ColumnType.NVarChar;
         }
 
-        /// <summary>FOR XML RAW('row'): one element a row, one child element a non-NULL column, as one xml value.</summary>
-        private static ResultSet ToXml(ResultSet set, string rowName)
+        /// <summary>
+        /// FOR XML RAW('row'): one element a row, each non-NULL column an attribute of it (with ELEMENTS, a child
+        /// element), as one xml value.
+        /// </summary>
+        private static ResultSet ToXml(ResultSet set, string rowName, bool elements)
         {
             var xml = new StringBuilder();
             foreach (object[] row in set.Rows)
             {
-                xml.Append("<" + rowName + ">");
+                xml.Append("<" + rowName);
                 for (int i = 0; i < row.Length; i++)
-                    if (row[i] != null)
+                    if (row[i] != null && !elements)
+                        xml.Append(" " + set.Names[i] + "=\"" + SecurityElement.Escape(Text(row[i])) + "\"");
+                xml.Append(">");
+                for (int i = 0; i < row.Length; i++)
+                    if (row[i] != null && elements)
                         xml.Append("<" + set.Names[i] + ">" + SecurityElement.Escape(Text(row[i])) + "</" + set.Names[i] + ">");
                 xml.Append("</" + rowName + ">");
             }
