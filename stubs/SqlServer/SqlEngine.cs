@@ -198,15 +198,19 @@ namespace SqlServer
             var xml = new StringBuilder();
             foreach (object[] row in set.Rows)
             {
-                xml.Append("<" + rowName);
+                var attributes = new StringBuilder();
+                var children = new StringBuilder();
                 for (int i = 0; i < row.Length; i++)
-                    if (row[i] != null && !elements)
-                        xml.Append(" " + set.Names[i] + "=\"" + SecurityElement.Escape(Text(row[i])) + "\"");
-                xml.Append(">");
-                for (int i = 0; i < row.Length; i++)
-                    if (row[i] != null && elements)
-                        xml.Append("<" + set.Names[i] + ">" + SecurityElement.Escape(Text(row[i])) + "</" + set.Names[i] + ">");
-                xml.Append("</" + rowName + ">");
+                {
+                    if (row[i] == null)
+                        continue;
+                    string value = SecurityElement.Escape(Text(row[i]));
+                    if (elements)
+                        children.Append("<" + set.Names[i] + ">" + value + "</" + set.Names[i] + ">");
+                    else
+                        attributes.Append(" " + set.Names[i] + "=\"" + value + "\"");
+                }
+                xml.Append("<" + rowName + attributes + ">" + children + "</" + rowName + ">");
             }
             var result = new ResultSet { Names = new[] { "XML_F52E2B61-18A1-11d1-B105-00805F49916B" }, Types = new[] { ColumnType.NVarChar } };
             if (xml.Length > 0)
