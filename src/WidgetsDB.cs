@@ -62,7 +62,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             }
             catch (Exception ex)
             {
-                DataAccess.LogException(ex, "WidgetsDB.CreateOrUpdate", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
+                DataAccess.LogException(ex, "WidgetsDB.CreateOrUpdate", (int)LanraVexLogInfo.LogTypeKey.ERROR_EXCEPTION, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
                 return false;
             }
 

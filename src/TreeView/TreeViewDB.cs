@@ -162,7 +162,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                 // Any partial read is discarded. Callers get null both when no row exists and when
                 // loading fails.
                 settings = null;
-                DataAccess.LogException(Exc, "getting treeview widget settings", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
+                DataAccess.LogException(Exc, "getting treeview widget settings", (int)LanraVexLogInfo.LogTypeKey.ERROR_EXCEPTION, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
             }
 
             return settings;
@@ -177,11 +177,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
         {
             try
             {
-                // This holds only the owner/qualifier prefix, not a table name. The table name is
-                // appended inside the SQL.
-                string settingsTable = EDNNewsConnectionManager.GetOwnerAndQualifier();
+                string ownerAndQualifier = EDNNewsConnectionManager.GetOwnerAndQualifier();
                 using (SqlConnection connection = EDNNewsConnectionManager.GetDBConnection())
-                using (SqlCommand oCommand = new SqlCommand("MERGE [" + settingsTable + "LanraVexnews_Modules_Widget_TreeView_Settings] AS TARGET" +
+                using (SqlCommand oCommand = new SqlCommand("MERGE [" + ownerAndQualifier + "LanraVexnews_Modules_Widget_TreeView_Settings] AS TARGET" +
                                                                 " USING (SELECT @ModuleID AS ModuleID) AS SOURCE" +
                                                                 " ON (TARGET.[ModuleID] = SOURCE.[ModuleID])" +
                                                                 " WHEN MATCHED THEN" +
@@ -265,7 +263,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                     // The shared portals are written back after the delete above.
                     foreach (int portalId in tvs.PortalSharingIdList)
                     {
-                        using (SqlCommand portalCommand = new SqlCommand("INSERT INTO [" + settingsTable + "LanraVexnews_Modules_Widget_TreeView_Settings_Portals] ([ModuleID], [PortalID]) VALUES (@ModuleID, @PortalID)", connection))
+                        using (SqlCommand portalCommand = new SqlCommand("INSERT INTO [" + ownerAndQualifier + "LanraVexnews_Modules_Widget_TreeView_Settings_Portals] ([ModuleID], [PortalID]) VALUES (@ModuleID, @PortalID)", connection))
                         {
                             portalCommand.Parameters.Add("@ModuleID", SqlDbType.Int).Value = tvs.ModuleID;
                             portalCommand.Parameters.Add("@PortalID", SqlDbType.Int).Value = portalId;
@@ -278,7 +276,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             catch (Exception Exc)
             {
                 // Errors are logged, and false tells the caller that the save failed.
-                DataAccess.LogException(Exc, "saving treeview widget settings", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
+                DataAccess.LogException(Exc, "saving treeview widget settings", (int)LanraVexLogInfo.LogTypeKey.ERROR_EXCEPTION, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
                 return false;
             }
 
@@ -441,30 +439,30 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                             {
                                 while (reader.Read())
                                 {
-                                    Category ri = new Category();
+                                    Category category = new Category();
                                     // Direct casts fail on NULL or on a different SQL type. Any
                                     // such failure drops into the catch and returns only the rows
                                     // read up to that point.
-                                    ri.CategoryID = (int)reader["CategoryID"];
+                                    category.CategoryID = (int)reader["CategoryID"];
                                     // PortalID is taken from the request, not the row, so
                                     // categories from shared portals still carry the requesting
                                     // portal's ID.
-                                    ri.PortalID = p_mc.PortalID;
-                                    ri.CategoryName = reader["CategoryName"].ToString();
-                                    ri.Position = (int)reader["Position"];
-                                    ri.ParentCategoryID = (int)reader["ParentCategoryID"];
-                                    ri.Level = (int)reader["Level"];
-                                    ri.CategoryURL = reader["CategoryURL"].ToString();
+                                    category.PortalID = p_mc.PortalID;
+                                    category.CategoryName = reader["CategoryName"].ToString();
+                                    category.Position = (int)reader["Position"];
+                                    category.ParentCategoryID = (int)reader["ParentCategoryID"];
+                                    category.Level = (int)reader["Level"];
+                                    category.CategoryURL = reader["CategoryURL"].ToString();
                                     // Image and text are not part of this result set and are
                                     // always blank in the tree.
-                                    ri.CategoryImage = String.Empty;
-                                    ri.CategoryText = String.Empty;
-                                    ri.Show = (bool)reader["Show"];
-                                    ri.NewsModuleID = (int)reader["NewsModuleID"];
-                                    ri.TabID = (int)reader["TabID"];
-                                    ri.Count = (int)reader["Count"];
+                                    category.CategoryImage = String.Empty;
+                                    category.CategoryText = String.Empty;
+                                    category.Show = (bool)reader["Show"];
+                                    category.NewsModuleID = (int)reader["NewsModuleID"];
+                                    category.TabID = (int)reader["TabID"];
+                                    category.Count = (int)reader["Count"];
 
-                                    treeViewWithArticles.categoryList.Add(ri);
+                                    treeViewWithArticles.categoryList.Add(category);
                                 }
                                 // A second result set is only returned by the procedures that
                                 // include content. For the categories-only procedure, NextResult
@@ -502,7 +500,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             {
                 // On any failure the partly filled result is returned, never null, so callers
                 // cannot tell a failure from an empty tree.
-                DataAccess.LogException(Exc, "Getting treeview information", 1, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
+                DataAccess.LogException(Exc, "Getting treeview information", (int)LanraVexLogInfo.LogTypeKey.ERROR_EXCEPTION, DotNetNuke.Entities.Portals.PortalController.GetCurrentPortalSettings());
             }
             return treeViewWithArticles;
         }
