@@ -141,24 +141,23 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
                         parameters.EventsDateRangeType = EventsDateRangeType.LimitByDaysBetweenEventDateAndEventActiveEndDate;
                 }
             }
-            int permissionSource = settings.PermissionSource;
             // Source 2 reads permissions from another module. Without a PermissionSourceID it
             // falls back to source 1. Values outside 0 to 2 leave the default from the parameters
             // constructor.
-            switch (permissionSource)
+            switch (settings.PermissionSource)
             {
                 case 0:
                     parameters.PermissionSettingsSource = 0;
                     break;
                 case 1:
-                    parameters.PermissionSettingsSource = 1;
+                    parameters.PermissionSettingsSource = Categories.PermissionSettingsSourceType.OwnModuleSettings;
                     break;
                 case 2:
                     parameters.PermissionSettingsSource = 2;
                     if (settings.PermissionSourceID != 0)
                         parameters.PermissionsModuleID = settings.PermissionSourceID;
                     else
-                        parameters.PermissionSettingsSource = 1;
+                        parameters.PermissionSettingsSource = Categories.PermissionSettingsSourceType.OwnModuleSettings;
                     break;
             }
 
@@ -167,7 +166,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             // for all categories, 2 for selected categories with their children, and 1 for
             // selected categories only.
             if (settings.ShowAllCategories)
-                parameters.CategoryFilterType = 0;
+                parameters.CategoryFilterType = Categories.CategoryFilterTypes.None;
             else if (settings.AutoAddChildCategories)
                 parameters.CategoryFilterType = 2;
             else
@@ -224,27 +223,26 @@ namespace EvriRen.Modules.LanraVexNews.Widgets.TreeView
             else if (settings.FilterByEvents)
                 pmc.TreeViewContentType = TreeViewContentType.Events;
 
-            int permissionSource = settings.PermissionSource;
-            switch (permissionSource)
+            switch (settings.PermissionSource)
             {
                 case 0:
                     pmc.PermissionSettingsSource = 0;
                     break;
                 case 1:
-                    pmc.PermissionSettingsSource = 1;
+                    pmc.PermissionSettingsSource = Categories.PermissionSettingsSourceType.OwnModuleSettings;
                     break;
                 case 2:
                     pmc.PermissionSettingsSource = 2;
                     if (settings.PermissionSourceID != 0)
                         pmc.PermissionsModuleID = settings.PermissionSourceID;
                     else
-                        pmc.PermissionSettingsSource = 1;
+                        pmc.PermissionSettingsSource = Categories.PermissionSettingsSourceType.OwnModuleSettings;
                     break;
             }
             pmc.ShowAllAuthors = settings.DisplayAllAuthors;
 
             if (settings.ShowAllCategories)
-                pmc.CategoryFilterType = 0;
+                pmc.CategoryFilterType = Categories.CategoryFilterTypes.None;
             else if (settings.AutoAddChildCategories)
                 pmc.CategoryFilterType = 2;
             else
