@@ -48,9 +48,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             }
             // The portal settings supply the GUID written as portal_key at the end. Without them
             // the module is not exported at all.
-            ImportExportDB.DnnPortalSetting o2 = ImportExportDB.getDnnPortalSettings(oModule.PortalID);
+            ImportExportDB.DnnPortalSetting portalSetting = ImportExportDB.getDnnPortalSettings(oModule.PortalID);
 
-            if (o2 == null)
+            if (portalSetting == null)
             {
                 return string.Empty;
             }
@@ -404,7 +404,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
             {
                 // The portal GUID lets ImportModule tell whether the content is being imported
                 // back into the same portal. That decides whether filters and their IDs are kept.
-                sb.Append("<portal_key>" + o2.GUID.ToString() + "</portal_key>");
+                sb.Append("<portal_key>" + portalSetting.GUID.ToString() + "</portal_key>");
             }
             catch (Exception exc)
             {
@@ -435,9 +435,9 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                 {
                     return;
                 }
-                ImportExportDB.DnnPortalSetting o2 = ImportExportDB.getDnnPortalSettings(oModule.PortalID);
+                ImportExportDB.DnnPortalSetting portalSetting = ImportExportDB.getDnnPortalSettings(oModule.PortalID);
 
-                if (o2 == null)
+                if (portalSetting == null)
                 {
                     return;
                 }
@@ -451,7 +451,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                 // missing or empty key is treated as an import from another portal.
                 if (xmlModule.SelectSingleNode("portal_key") != null && xmlModule.SelectSingleNode("portal_key").HasChildNodes)
                 {
-                    if (o2.GUID.ToString() == xmlModule.SelectSingleNode("portal_key").InnerText)
+                    if (portalSetting.GUID.ToString() == xmlModule.SelectSingleNode("portal_key").InnerText)
                     {
                         sameport = true;
                     }
@@ -589,7 +589,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                             case ControlType.FilterMenu:
                                 EvriRen.Modules.LanraVexNews.Widgets.FilterMenu.FilterMenuController.FilterMenuSettings _FilterMenuSettings = new EvriRen.Modules.LanraVexNews.Widgets.FilterMenu.FilterMenuController.FilterMenuSettings();
-                                Int32 OldModuleID01 = 0;
+                                Int32 OldFilterMenuModuleID = 0;
                                 XmlNode xmlFilterMenu = xmlModule.SelectSingleNode("filter_menu");
 
                                 try
@@ -598,7 +598,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     // leaves permission settings unchanged, because only authors
                                     // and categories are widened.
                                     _FilterMenuSettings = (EvriRen.Modules.LanraVexNews.Widgets.FilterMenu.FilterMenuController.FilterMenuSettings)SettingsController.FillObjectFromXML(_FilterMenuSettings, xmlFilterMenu);
-                                    OldModuleID01 = _FilterMenuSettings.ModuleID;
+                                    OldFilterMenuModuleID = _FilterMenuSettings.ModuleID;
                                     _FilterMenuSettings.ModuleID = moduleId;
                                     // Cross-portal defaults: show all authors and categories, and
                                     // do not auto-add child categories, because the exported IDs
@@ -623,7 +623,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         // The mapping is written only after the save succeeds. A
                                         // save exception skips it.
-                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldModuleID01, moduleId);
+                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldFilterMenuModuleID, moduleId);
                                     }
                                 }
                                 catch (Exception exc)
@@ -679,7 +679,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                             case ControlType.SocialEvents:
                                 EvriRen.Modules.LanraVexNews.Widgets.SocialEvents.SocialEventsSettings _SocialEventsSettings = new EvriRen.Modules.LanraVexNews.Widgets.SocialEvents.SocialEventsSettings();
-                                Int32 OldModuleID02 = 0;
+                                Int32 OldSocialEventsModuleID = 0;
                                 XmlNode xmlSocialEvents = xmlModule.SelectSingleNode("social_events");
 
                                 try
@@ -687,7 +687,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     // SocialEvents settings keep their values on a cross-portal
                                     // import, because no defaults are applied in this case.
                                     _SocialEventsSettings = (EvriRen.Modules.LanraVexNews.Widgets.SocialEvents.SocialEventsSettings)SettingsController.FillObjectFromXML(_SocialEventsSettings, xmlSocialEvents);
-                                    OldModuleID02 = _SocialEventsSettings.ModuleID;
+                                    OldSocialEventsModuleID = _SocialEventsSettings.ModuleID;
                                     _SocialEventsSettings.ModuleID = moduleId;
                                 }
                                 catch (Exception exc)
@@ -703,7 +703,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     EvriRen.Modules.LanraVexNews.Widgets.SocialEvents.SocialEventsDB.SaveSocialEventsSettings(_SocialEventsSettings);
                                     if (!sameport)
                                     {
-                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldModuleID02, moduleId);
+                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldSocialEventsModuleID, moduleId);
                                     }
                                 }
                                 catch (Exception exc)
@@ -715,7 +715,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                             case ControlType.ContentBlocks:
                                 EvriRen.Modules.LanraVexNews.Widgets.ContentBlocks.ContentBlockSettings _ContentBlocksSettings = new EvriRen.Modules.LanraVexNews.Widgets.ContentBlocks.ContentBlockSettings();
-                                Int32 OldModuleID03 = 0;
+                                Int32 OldContentBlocksModuleID = 0;
                                 XmlNode xmlContentBlocks = xmlModule.SelectSingleNode("content_blocks");
 
                                 try
@@ -723,7 +723,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     _ContentBlocksSettings = (EvriRen.Modules.LanraVexNews.Widgets.ContentBlocks.ContentBlockSettings)SettingsController.FillObjectFromXML(_ContentBlocksSettings, xmlContentBlocks);
                                     // These settings classes use ModuleId rather than ModuleID.
                                     // The value is still swapped to the target module.
-                                    OldModuleID03 = _ContentBlocksSettings.ModuleId;
+                                    OldContentBlocksModuleID = _ContentBlocksSettings.ModuleId;
                                     _ContentBlocksSettings.ModuleId = moduleId;
                                     // Cross-portal defaults: all authors, all categories, and no
                                     // automatic child categories.
@@ -749,7 +749,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                                     if (!sameport)
                                     {
-                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldModuleID03, moduleId);
+                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldContentBlocksModuleID, moduleId);
                                     }
                                 }
                                 catch (Exception exc)
@@ -804,24 +804,24 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                 break;
 
                             case ControlType.LatestArticles:
-                                EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings __LatestArticlesSettings = new EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings();
-                                Int32 OldModuleID04 = 0;
+                                EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings _LatestArticlesSettings = new EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings();
+                                Int32 OldLatestArticlesModuleID = 0;
                                 XmlNode xmlLatestArticles = xmlModule.SelectSingleNode("latest_articles");
 
                                 try
                                 {
                                     // Deserializes the latest_articles element. A missing element
                                     // is caught and logged, and defaults are saved.
-                                    __LatestArticlesSettings = (EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings)SettingsController.FillObjectFromXML(__LatestArticlesSettings, xmlLatestArticles);
-                                    OldModuleID04 = __LatestArticlesSettings.ModuleId;
-                                    __LatestArticlesSettings.ModuleId = moduleId;
+                                    _LatestArticlesSettings = (EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesSettings)SettingsController.FillObjectFromXML(_LatestArticlesSettings, xmlLatestArticles);
+                                    OldLatestArticlesModuleID = _LatestArticlesSettings.ModuleId;
+                                    _LatestArticlesSettings.ModuleId = moduleId;
                                     // Cross-portal defaults: all authors, all categories, and no
                                     // automatic child categories.
                                     if (!sameport)
                                     {
-                                        __LatestArticlesSettings.DisplayAllAuthors = true;
-                                        __LatestArticlesSettings.AutoAddChildCategories = false;
-                                        __LatestArticlesSettings.ShowAllCategories = true;
+                                        _LatestArticlesSettings.DisplayAllAuthors = true;
+                                        _LatestArticlesSettings.AutoAddChildCategories = false;
+                                        _LatestArticlesSettings.ShowAllCategories = true;
                                     }
                                 }
                                 catch (Exception exc)
@@ -831,13 +831,13 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                                 try
                                 {
-                                    __LatestArticlesSettings.Imported = true;
+                                    _LatestArticlesSettings.Imported = true;
                                     EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesController LatestArticlesController = new EvriRen.Modules.LanraVexNews.Widgets.LatestArticles.LatestArticlesController();
-                                    LatestArticlesController.SaveSettings(oModule.PortalID, __LatestArticlesSettings);
+                                    LatestArticlesController.SaveSettings(oModule.PortalID, _LatestArticlesSettings);
 
                                     if (!sameport)
                                     {
-                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldModuleID04, moduleId);
+                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldLatestArticlesModuleID, moduleId);
                                     }
                                 }
                                 catch (Exception exc)
@@ -893,7 +893,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                             case ControlType.RecentComments:
                                 EvriRen.Modules.LanraVexNews.Widgets.RecentComments.RecentCommentsSettings _RecentCommentsSettings = new EvriRen.Modules.LanraVexNews.Widgets.RecentComments.RecentCommentsSettings();
-                                Int32 OldModuleID05 = 0;
+                                Int32 OldRecentCommentsModuleID = 0;
                                 XmlNode xmlRecentComments = xmlModule.SelectSingleNode("recent_comments");
 
                                 try
@@ -901,7 +901,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     // Deserializes the recent_comments element, then rebinds it to
                                     // the target module.
                                     _RecentCommentsSettings = (EvriRen.Modules.LanraVexNews.Widgets.RecentComments.RecentCommentsSettings)SettingsController.FillObjectFromXML(_RecentCommentsSettings, xmlRecentComments);
-                                    OldModuleID05 = _RecentCommentsSettings.ModuleId;
+                                    OldRecentCommentsModuleID = _RecentCommentsSettings.ModuleId;
                                     _RecentCommentsSettings.ModuleId = moduleId;
                                     // Cross-portal defaults: all authors, all categories, and no
                                     // automatic child categories.
@@ -925,7 +925,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
 
                                     if (!sameport)
                                     {
-                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldModuleID05, moduleId);
+                                        ImportExportDB.InsertNewsModuleIDMapper(oModule.PortalID, OldRecentCommentsModuleID, moduleId);
                                     }
                                 }
                                 catch (Exception exc)
