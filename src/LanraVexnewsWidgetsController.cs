@@ -88,7 +88,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                         {
                             return string.Empty;
                         }
-                    };
+                    }
                 }
             }
 
@@ -139,7 +139,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -171,7 +171,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -201,7 +201,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -231,7 +231,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -261,7 +261,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -291,7 +291,7 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                                     {
                                         return string.Empty;
                                     }
-                                };
+                                }
                             }
                         }
                     }
@@ -336,7 +336,6 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                             }
 
                         }
-                        ;
                     }
                 }
             }
@@ -362,7 +361,6 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                             }
 
                         }
-                        ;
                     }
                 }
             }
@@ -388,7 +386,6 @@ namespace EvriRen.Modules.LanraVexNews.Widgets
                             }
 
                         }
-                        ;
                     }
                 }
             }
